@@ -1,0 +1,7 @@
+namespace FancyConferenceDownload2011.Domain.Contracts
+{
+    public interface IShowNotification
+    {
+        void ShowNotification(string title, string message);
+    }
+}

@@ -1,0 +1,44 @@
+namespace FancyConferenceDownload2011.Domain.Services
+{
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using HtmlAgilityPack;
+
+    public class MixSessionScraper : Contracts.ISessionScraper
+    {
+        public IEnumerable<Session> GetAllSessions()
+        {
+            var client = new WebClient();
+            var buffer = client.DownloadData("http://live.visitmix.com/videos");
+            var ms = new MemoryStream(buffer);
+            var doc = new HtmlDocument();
+            doc.Load(ms);
+
+            var nodes =
+                doc.GetElementbyId("videolist")
+                   .SelectSingleNode("//tbody")
+                   .SelectNodes("//tr");
+
+            var sessions = nodes.Where(node => node.SelectSingleNode("td[1]") != null).Select(row => new Session
+                    {
+                        Code = row.SelectSingleNode("td[1]").InnerText,
+                        Description = row.SelectSingleNode("td[2]/a[1]").InnerText,
+                        Resources = new System.Collections.ObjectModel.Collection<DownloadableResource>
+                        {
+                            new DownloadableResource
+                            {
+                                Uri = string.Format("http://ecn.channel9.msdn.com/o9/mix/10/wmv-hq/{0}.wmv", row.SelectSingleNode("td[1]").InnerText)
+                            }
+                        }
+                    }).ToList();
+
+            sessions.Count();
+
+            ICollection<Session> list = new List<Session>();
+            sessions.ForEach(list.Add);
+            return list;
+        }
+    }
+}
