@@ -91,7 +91,7 @@ namespace FancyConferenceDownload2011.Domain.Services
 
         public void Start()
         {
-            Task.Create(state => StartImpl());
+            Task.Factory.StartNew(state => StartImpl(), null);
         }
 
         private void StartImpl()
@@ -113,9 +113,9 @@ namespace FancyConferenceDownload2011.Domain.Services
                     _copier.Finished += OnFinished;
                     _copier.Progress += OnProgress;
                     _copier.Error += OnError;
+                    InvokeDownloadStarted();
                     _copier.Start();
 
-                    InvokeDownloadStarted();
                     StartBitRateTimer();
                 }
                 else
