@@ -27,7 +27,7 @@ namespace FancyConferenceDownload2011.Tests
         }
 
         [Fact]
-        public void CancelStopsACopyWhoseSourceBlocks()
+        public async Task CancelStopsACopyWhoseSourceBlocks()
         {
             using (var writer = new AnonymousPipeServerStream(PipeDirection.Out))
             using (var reader = new AnonymousPipeClientStream(PipeDirection.In, writer.ClientSafePipeHandle))
@@ -40,7 +40,7 @@ namespace FancyConferenceDownload2011.Tests
 
                 copier.Start();
 
-                Assert.True(Task.Run(copier.Cancel).Wait(TimeSpan.FromSeconds(30)));
+                await Task.Run(copier.Cancel).WaitAsync(TimeSpan.FromSeconds(30));
                 Assert.True(finished);
                 Assert.Null(error);
             }
