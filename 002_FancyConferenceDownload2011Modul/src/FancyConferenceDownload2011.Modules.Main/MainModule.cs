@@ -2,7 +2,7 @@ using System.Windows.Controls;
 using Caliburn.PresentationFramework.ApplicationModel;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using FancyConferenceDownload2011.Modules.Main.ViewModels;
 using FancyConferenceDownload2011.Modules.Main.Views;
 using FancyConferenceDownload2011.Domain.Contracts;
@@ -34,6 +34,8 @@ namespace FancyConferenceDownload2011.Modules.Main {
 
             RegionManager.RegisterViewWithRegion("SessionsRegion", () => sessionsView);
             RegionManager.RegisterViewWithRegion("DownloadsRegion", CreateBuildDownloader);
+            RegionManager.RegisterViewWithRegion("DownloadsRegion", CreateMixDownloader);
+            RegionManager.RegisterViewWithRegion("DownloadsRegion", CreatePdcDownloader);
         }
 
         private BuildDownloadsViewModel CreateBuildDownloader() {
@@ -41,6 +43,14 @@ namespace FancyConferenceDownload2011.Modules.Main {
             var showNotification = ServiceLocator.GetInstance<IShowNotification>();
             var configurationService = ServiceLocator.GetInstance<IDownloaderConfiguration>();
             return new BuildDownloadsViewModel(sessionBuildScraper, showNotification);
+        }
+
+        private MixDownloadsViewModel CreateMixDownloader() {
+            return new MixDownloadsViewModel(ServiceLocator.GetInstance<ISessionScraper>("MixSessionScraper"), ServiceLocator.GetInstance<IShowNotification>());
+        }
+
+        private PdcDownloadsViewModel CreatePdcDownloader() {
+            return new PdcDownloadsViewModel(ServiceLocator.GetInstance<ISessionScraper>("PdcSessionScraper"), ServiceLocator.GetInstance<IShowNotification>());
         }
     }
 }

@@ -13,7 +13,7 @@ using FancyConferenceDownload2011.Domain.Services;
 using FancyConferenceDownload2011.Domain.Services.Download;
 using FancyConferenceDownload2011.Domain.Contracts;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Caliburn.Castle;
 using Castle.Windsor;
 using Castle.Facilities.Logging;
@@ -32,12 +32,14 @@ namespace FancyConferenceDownload2011
         {
             var container = new WindsorContainer();
             var adapter = new WindsorAdapter(container);
-            container.AddFacility<LoggingFacility>(f => f.LogUsing(LoggerImplementation.Log4net));
+            container.AddFacility<LoggingFacility>(f => f.LogUsing<Castle.Core.Logging.TraceLoggerFactory>());
 
             container.Register(
                 Castle.MicroKernel.Registration.Component.For<ShellPresenter, IShowNotification>().
                     ImplementedBy<ShellPresenter>(),
                     Castle.MicroKernel.Registration.Component.For<ISessionScraper>().ImplementedBy<BuildWindowsSessionScraper>().Named(BUILD_SESSION_SCRAPPER),
+                    Castle.MicroKernel.Registration.Component.For<ISessionScraper>().ImplementedBy<MixSessionScraper>().Named(MIX_SESSION_SCRAPPER),
+                    Castle.MicroKernel.Registration.Component.For<ISessionScraper>().ImplementedBy<PdcSessionScraper>().Named(PDC_SESSION_SCRAPPER),
                     Castle.MicroKernel.Registration.Component.For<IDownloadTaskFactory>().ImplementedBy<DownloadTaskFactory>(),
                 Castle.MicroKernel.Registration.Component.For<IDownloaderConfiguration>().ImplementedBy<DownloaderConfigurationService>());
                 

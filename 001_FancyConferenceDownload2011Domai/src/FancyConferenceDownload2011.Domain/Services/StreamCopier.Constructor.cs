@@ -17,7 +17,7 @@ namespace FancyConferenceDownload2011.Domain.Services
             this._destination = destination;
             this._blockSize = blockSize;
             this._haltEvent = new ManualResetEvent(false);
-            this._thread = new Thread(this.CopyStream);
+            this._thread = new Thread(this.CopyStream) { IsBackground = true };
         }
     }
 }

@@ -1,0 +1,4 @@
+namespace FancyConferenceDownload2011.Modules.Main.ViewModels {
+    public interface ISessionsViewModel {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FancyConferenceDownload2011.Presenters
+{
+    public interface IShellPresenter
+    {
+    }
+}

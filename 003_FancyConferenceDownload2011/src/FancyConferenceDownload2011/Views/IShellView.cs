@@ -1,0 +1,6 @@
+namespace FancyConferenceDownload2011.Views
+{
+    public interface IShellView
+    {
+    }
+}
