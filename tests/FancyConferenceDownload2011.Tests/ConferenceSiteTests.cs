@@ -12,18 +12,18 @@ using Xunit;
 
 namespace FancyConferenceDownload2011.Tests
 {
-    public class ConferenceSite : IDisposable
+    public class ConferenceSiteFixture : IDisposable
     {
         public readonly byte[] Video = new byte[300000];
         private readonly WebApplication _site;
 
-        public ConferenceSite()
+        public ConferenceSiteFixture()
         {
             var folder = Directory.CreateTempSubdirectory().FullName;
             new Random(2).NextBytes(Video);
             File.WriteAllText(Path.Combine(folder, "sessions.txt"), "APP-001\tOne Session\nAPP-002\tNo Video\n");
             File.WriteAllBytes(Path.Combine(folder, "APP-001.wmv"), Video);
-            _site = global::ConferenceSite.Program.Start(folder, "0");
+            _site = ConferenceSite.Program.Start(folder, "0");
             WebRequest.DefaultWebProxy = new WebProxy(_site.Urls.First());
         }
 
@@ -33,12 +33,12 @@ namespace FancyConferenceDownload2011.Tests
         }
     }
 
-    public class ConferenceSiteTests : IClassFixture<ConferenceSite>
+    public class ConferenceSiteTests : IClassFixture<ConferenceSiteFixture>
     {
-        private readonly ConferenceSite _site;
+        private readonly ConferenceSiteFixture _site;
         private readonly string _target = Path.Combine(Directory.CreateTempSubdirectory().FullName, "APP-001_One Session.wmv");
 
-        public ConferenceSiteTests(ConferenceSite site)
+        public ConferenceSiteTests(ConferenceSiteFixture site)
         {
             _site = site;
         }
