@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using FancyConferenceDownload2011.Domain.Contracts;
 using FancyConferenceDownload2011.Domain.Services;
 using FancyConferenceDownload2011.Domain.Services.Download;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Xunit;
 
 namespace FancyConferenceDownload2011.Tests
@@ -15,6 +17,7 @@ namespace FancyConferenceDownload2011.Tests
     public class ConferenceSiteFixture : IDisposable
     {
         public readonly byte[] Video = new byte[300000];
+        public readonly IWebProxy Proxy;
         private readonly WebApplication _site;
 
         public ConferenceSiteFixture()
@@ -24,7 +27,7 @@ namespace FancyConferenceDownload2011.Tests
             File.WriteAllText(Path.Combine(folder, "sessions.txt"), "APP-001\tOne Session\nAPP-002\tNo Video\n");
             File.WriteAllBytes(Path.Combine(folder, "APP-001.wmv"), Video);
             _site = ConferenceSite.Program.Start(folder, "0");
-            WebRequest.DefaultWebProxy = new WebProxy(_site.Urls.First());
+            Proxy = new WebProxy(_site.Urls.First());
         }
 
         public void Dispose()
@@ -41,6 +44,7 @@ namespace FancyConferenceDownload2011.Tests
         public ConferenceSiteTests(ConferenceSiteFixture site)
         {
             _site = site;
+            WebRequest.DefaultWebProxy = site.Proxy;
         }
 
         [Fact]
@@ -89,6 +93,50 @@ namespace FancyConferenceDownload2011.Tests
         }
 
         [Fact]
+        public void ResumeFromAServerThatIgnoresTheRangeWritesTheVideoOnce()
+        {
+            var source = new PdcSessionScraper().GetAllSessions().First().Resources[0].Uri;
+            File.WriteAllBytes(_target, _site.Video.Take(1000).ToArray());
+
+            using (Serve(context =>
+            {
+                context.Response.ContentLength = _site.Video.Length;
+                return context.Response.Body.WriteAsync(_site.Video, 0, _site.Video.Length);
+            }))
+            {
+                Assert.Equal(new[] { "started", "complete" }, Run(new DownloadTaskFactory().CreateDownloadTask(source, _target)));
+            }
+            Assert.Equal(_site.Video, File.ReadAllBytes(_target));
+        }
+
+        [Fact]
+        public void AVideoCutOffMidwayIsAnErrorThatTheHandlerCancelsAndDownloadsStillRunOneAtATime()
+        {
+            var source = new MixSessionScraper().GetAllSessions().First().Resources[0].Uri;
+            var events = new List<string>();
+            var done = new CountdownEvent(3);
+
+            using (Serve(async context =>
+            {
+                context.Response.ContentLength = _site.Video.Length;
+                await context.Response.Body.WriteAsync(_site.Video, 0, 1000);
+                await Task.Delay(1000);
+                context.Abort();
+            }))
+            {
+                for (var i = 0; i < 3; i++)
+                {
+                    var task = new DownloadTaskFactory().CreateDownloadTask(source, _target + i);
+                    task.DownloadStarted += (sender, e) => { lock (events) events.Add("started"); };
+                    task.Error += (sender, e) => { lock (events) events.Add("error"); task.Cancel(); done.Signal(); };
+                    task.Start();
+                }
+                Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
+            }
+            Assert.Equal(new[] { "started", "error", "started", "error", "started", "error" }, events);
+        }
+
+        [Fact]
         public void AMissingVideoRaisesError()
         {
             var source = new MixSessionScraper().GetAllSessions().Last().Resources[0].Uri;
@@ -97,6 +145,15 @@ namespace FancyConferenceDownload2011.Tests
 
             Assert.StartsWith("error", Assert.Single(events));
             Assert.Contains("404", events[0]);
+        }
+
+        private static WebApplication Serve(RequestDelegate video)
+        {
+            var server = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            server.Run(video);
+            server.StartAsync().Wait();
+            WebRequest.DefaultWebProxy = new WebProxy(server.Urls.First());
+            return server;
         }
 
         private static List<string> Run(IDownloadTask task)

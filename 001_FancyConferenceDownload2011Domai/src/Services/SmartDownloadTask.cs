@@ -106,7 +106,13 @@ namespace FancyConferenceDownload2011.Domain.Services
                 if (BytesDownloaded < TotalBytes)
                 {
                     _destinationStream = File.Open(Destination, FileMode.Append);
-                    _response = GetHttpResponse(Source, (int)BytesDownloaded);
+                    _response = GetHttpResponse(Source, BytesDownloaded);
+                    if (_response.StatusCode == HttpStatusCode.OK)
+                    {
+                        _destinationStream.Close();
+                        _destinationStream = File.Open(Destination, FileMode.Create);
+                        BytesDownloaded = 0;
+                    }
                     _sourceStream = _response.GetResponseStream();
 
                     _copier = new StreamCopier(_sourceStream, _destinationStream);
@@ -164,7 +170,7 @@ namespace FancyConferenceDownload2011.Domain.Services
             }
         }
 
-        private static HttpWebResponse GetHttpResponse(string source, int range)
+        private static HttpWebResponse GetHttpResponse(string source, long range)
         {
             var request = (HttpWebRequest)WebRequest.Create(source);
             if (range != 0)
@@ -192,7 +198,10 @@ namespace FancyConferenceDownload2011.Domain.Services
 
         private void OnError(object sender, ErrorEventArgs e)
         {
-            m_ConcurrencyLimiter.Release();
+            if (sender == this)
+            {
+                m_ConcurrencyLimiter.Release();
+            }
             ErrorEventHandler handler = Error;
             if (handler != null)
             {

@@ -137,7 +137,8 @@ namespace FancyConferenceDownload2011.Domain.Services
         public virtual void Cancel()
         {
             this._haltEvent.Set();
-            this.Thread.Join();
+            if (Thread.CurrentThread != this.Thread)
+                this.Thread.Join();
         }
 
         /// <summary>
