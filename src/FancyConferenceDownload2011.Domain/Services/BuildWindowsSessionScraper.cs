@@ -46,9 +46,9 @@ namespace FancyConferenceDownload2011.Domain.Services
 
     public static class XPathNavigatorExtensions
     {
-        public static HtmlNodeNavigator LocateNode(this XPath.XPathNavigator iterator, string xpath)
+        public static HtmlNodeNavigator LocateNode(this XPath.XPathNavigator navigator, string xpath)
         {
-            return ((XPath.XPathNodeIterator)iterator
+            return ((XPath.XPathNodeIterator)navigator
                 .CreateNavigator()
                 .Evaluate(xpath))
                 .OfType<HtmlNodeNavigator>()

@@ -28,7 +28,7 @@ namespace FancyConferenceDownload2011.Modules.Main.ViewModels {
     public class SessionBindingClass : INotifyPropertyChanged {
         private IDownloadTask _task;
         private DownloadState _state;
-        private string _errorMessge;
+        private string _errorMessage;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -82,10 +82,10 @@ namespace FancyConferenceDownload2011.Modules.Main.ViewModels {
         }
 
         public string ErrorMessage {
-            get { return _errorMessge; }
+            get { return _errorMessage; }
             private set {
-                if (_errorMessge == value) return;
-                _errorMessge = value;
+                if (_errorMessage == value) return;
+                _errorMessage = value;
                 FirePropertyChanged("ErrorMessage");
             }
         }

@@ -13,7 +13,7 @@ namespace FancyConferenceDownload2011.Views
 
         public void ShowNotification(string title, string message)
         {
-            pdc.ShowBalloonTip(title, message, BalloonIcon.None);
+            taskbarIcon.ShowBalloonTip(title, message, BalloonIcon.None);
         }
     }
 }
