@@ -41,7 +41,6 @@ namespace FancyConferenceDownload2011.Modules.Main {
         private BuildDownloadsViewModel CreateBuildDownloader() {
             var sessionBuildScraper = ServiceLocator.GetInstance<ISessionScraper>("BuildWindowsSessionScraper");
             var showNotification = ServiceLocator.GetInstance<IShowNotification>();
-            var configurationService = ServiceLocator.GetInstance<IDownloaderConfiguration>();
             return new BuildDownloadsViewModel(sessionBuildScraper, showNotification);
         }
 

@@ -34,11 +34,7 @@ namespace FancyConferenceDownload2011.Domain.Services
                         }
                     }).ToList();
 
-            sessions.Count();
-
-            ICollection<Session> list = new List<Session>();
-            sessions.ForEach(list.Add);
-            return list;
+            return sessions;
         }
     }
 }

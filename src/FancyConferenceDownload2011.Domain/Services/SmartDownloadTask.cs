@@ -91,7 +91,7 @@ namespace FancyConferenceDownload2011.Domain.Services
 
         public void Start()
         {
-            Task.Factory.StartNew(state => StartImpl(), null);
+            Task.Factory.StartNew(StartImpl);
         }
 
         private void StartImpl()
